@@ -304,22 +304,23 @@ namespace Kingdee.BOS.Workflow.ImageCenter.FPY.Service
             // Ten minutes, in milliseconds: 10 * 60 * 1000 = 600000.
             webReq.Timeout = 10 * 60 * 1000;
 
-            // No body is written for a null or empty payload.
-            if (!string.IsNullOrEmpty(json))
-            {
-                using (var s = webReq.GetRequestStream())
-                {
-                    var data = Encoding.UTF8.GetBytes(json);
-                    s.Write(data, 0, data.Length);
-                    s.Flush();
-                }
-            }
-
             string txt = ResManager.LoadKDString("发票云返回结果", "00222229030049661", SubSystemType.BOS);
             try
             {
-                // Non-success HTTP statuses surface as WebException from GetResponse and are
-                // rethrown below as KDException.
+                // No body is written for a null or empty payload.
+                if (!string.IsNullOrEmpty(json))
+                {
+                    using (var s = webReq.GetRequestStream())
+                    {
+                        var data = Encoding.UTF8.GetBytes(json);
+                        s.Write(data, 0, data.Length);
+                        s.Flush();
+                    }
+                }
+
+                // A server that can't be reached, while the body is written or the reply read, and
+                // non-success HTTP statuses surface as WebException and are rethrown below as
+                // KDException.
                 using (var s = webReq.GetResponse().GetResponseStream())
                 {
                     using (var r = new StreamReader(s))
