@@ -7,7 +7,7 @@ namespace Kingdee.BOS.Contracts
 {
     public interface ISystemParameterService
     {
-        object GetParamter(Context ctx, long orgId, long acctBookId, string formId, string key, long parentId = 0);
+        object GetParamter(Context ctx, long orgId, long bookId, string formId, string key, long parentId = 0);
     }
 
     public interface IUserService
@@ -32,7 +32,7 @@ namespace Kingdee.BOS.Contracts
     {
         public static readonly HostService Instance = new HostService();
 
-        public object GetParamter(Context ctx, long orgId, long acctBookId, string formId, string key, long parentId = 0)
+        public object GetParamter(Context ctx, long orgId, long bookId, string formId, string key, long parentId = 0)
         {
             Dictionary<string, object> values;
             object value;
