@@ -107,7 +107,7 @@ namespace ImageServer
         private void Answer(NetworkStream stream)
         {
             var head = new StringBuilder();
-            while (!head.ToString().EndsWith("\r\n\r\n"))
+            while (head.Length < 4 || head.ToString(head.Length - 4, 4) != "\r\n\r\n")
             {
                 int b = stream.ReadByte();
                 if (b < 0)
