@@ -12,6 +12,7 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Core.ShareCenter.Enum;
 using Kingdee.BOS.Core.ShareCenter.PlugIn.Args;
 using Kingdee.BOS.Workflow.ImageCenter.FPY;
+using Kingdee.BOS.Workflow.ImageCenter.FPY.Service;
 using Xunit;
 using DataObject = Kingdee.BOS.Orm.DataEntity.DynamicObject;
 
@@ -240,6 +241,24 @@ namespace ImageCenter.Tests
 
             Assert.True(e.OutIsSuccess);
             Assert.Equal("FPY", (string)Assert.Single(e.OutList).DynamicData.Number);
+        }
+
+        [Fact]
+        public void SignInTimeIsMillisecondsSince1970InSummerTime()
+        {
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", DateTime.UtcNow.Month >= 4 && DateTime.UtcNow.Month <= 10 ? "America/New_York" : "Australia/Sydney");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                long sent = long.Parse(new FPYApiHelper(server.BaseAddress).GetTimeStamp());
+                Assert.InRange(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - sent, 0, 60000);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
 
         [Fact]

@@ -40,15 +40,16 @@ namespace Kingdee.BOS.Workflow.ImageCenter.FPY
             where ArgIn : ASCImageBaseInArgs, new()
             where ArgOut : ASCImageBaseOutArgs, new()
         {
-            ApiHelper.GetToken(e.InClientCode, e.InClientKey,e.InPhoneNumber,e.InUserName);
+            ApiHelper.GetToken(e.InClientCode, e.InClientKey,e.InUserName,e.InPhoneNumber);
             List<ReturnMessage> returnList = e.InList
                 .Select(argIn => executeService(argIn))
                 .Select(returnXml => DeserializeToReturnMessage(returnXml)).ToList();
             List<ArgOut> argOutList = returnList.Select(r => returnMessageToArgout(r)).ToList();
             e.OutList.AddRange(argOutList);
             // An empty input list counts as success, because All is true for no elements.
-            e.OutIsSuccess = returnList.All(r => r.Result == "1");
-            e.OutFailMsg = string.Join(",", returnList.Select(r => r.ErrorMsg).Where(r => !string.IsNullOrEmpty(r)));
+            // A reply that is not a message counts as a failure.
+            e.OutIsSuccess = returnList.All(r => r?.Result == "1");
+            e.OutFailMsg = string.Join(",", returnList.Select(r => r?.ErrorMsg).Where(r => !string.IsNullOrEmpty(r)));
             e.OutLog.InterfaceNumber = interfaceNumber;
             e.OutLog.InterfaceName = interfaceName;
         }

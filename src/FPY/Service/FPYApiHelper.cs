@@ -379,10 +379,10 @@ namespace Kingdee.BOS.Workflow.ImageCenter.FPY.Service
         /// <returns></returns>
         public string GetTimeStamp()
         {
-            // Converting the epoch to local time and subtracting from local now gives UTC
-            // milliseconds since 1970, 13 digits for current dates.
-            var startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1, 0, 0, 0, 0));
-            var endTime = DateTime.Now;
+            // Subtracting the epoch from UTC now gives milliseconds since 1970, 13 digits for
+            // current dates, in any time zone and season.
+            var startTime = new DateTime(1970, 1, 1, 0, 0, 0, 0);
+            var endTime = DateTime.UtcNow;
             // Rounds half away from zero before truncating to long, so 1.5 ms becomes 2.
             return ((long)Math.Round((endTime - startTime).TotalMilliseconds, MidpointRounding.AwayFromZero)).ToString();
         }

@@ -141,10 +141,16 @@ namespace Kingdee.BOS.Workflow.ImageCenter.TorvoMex.Args
             // ProcessType 1 selects the "alert the user" virus-scan handling listed on the field.
             inParam.ProcessType = 1;
             // DataSource and CompanyCode are optional, so a failed lookup of either is swallowed
-            // and the field stays null. If DataSource fails, CompanyCode is skipped too.
+            // and that field alone stays null.
             try
             {
                 inParam.DataSource = Convert.ToString(dynamicData["DataSource"]);
+            }
+            catch
+            {
+            }
+            try
+            {
                 inParam.CompanyCode = Convert.ToString(dynamicData["CompanyCode"]);
             }
             catch
