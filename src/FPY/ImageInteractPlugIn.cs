@@ -62,8 +62,8 @@ namespace Kingdee.BOS.Workflow.ImageCenter.FPY
         {
             string interfaceNumber = "startWorkFlow";
             string interfaceName = ResManager.LoadKDString("启动单据扫描", "0025334030032241", SubSystemType.WORKFLOW);
-            var outArgs = new ImageStartScanEventArgs();
-            outArgs.BuildInParam(e, interfaceNumber);
+            var inArgs = new ImageStartScanEventArgs();
+            inArgs.BuildInParam(e, interfaceNumber);
             e.OutLog.InterfaceNumber = interfaceNumber;
             e.OutLog.InterfaceName = interfaceName;
 
@@ -83,12 +83,11 @@ namespace Kingdee.BOS.Workflow.ImageCenter.FPY
 
             // Reaching this point means sign-in succeeded, so every item is reported with result
             // "0".
-            var outResult = true;
             // 构造对象并返回
             var argOut = new ImageBaseOutEventArgs<ImageOutServiceEventArgs>
             {
                 ErrorMsg = string.Empty,
-                Result = outResult ? "0" : "1",
+                Result = "0",
                 ServiceList = e.InList.Select(item =>
                 {
                     return new ImageOutServiceEventArgs()
@@ -134,12 +133,11 @@ namespace Kingdee.BOS.Workflow.ImageCenter.FPY
                 return;
             }
 
-            var outResult = true;
             // 构造对象并返回
             var argOut = new ImageBaseOutEventArgs<ImageOutServiceEventArgs>
             {
                 ErrorMsg = string.Empty,
-                Result = outResult ? "0" : "1",
+                Result = "0",
                 ServiceList = e.InList.Select(item =>
                 {
                     return new ImageOutServiceEventArgs()
@@ -177,12 +175,11 @@ namespace Kingdee.BOS.Workflow.ImageCenter.FPY
                 return;
             }
 
-            var outResult = true;
             // 构造对象并返回
             var argOut = new ImageBaseOutEventArgs<ImageOutServiceEventArgs>
             {
                 ErrorMsg = string.Empty,
-                Result = outResult ? "0" : "1",
+                Result = "0",
                 ServiceList = e.InList.Select(item =>
                 {
                     return new ImageOutServiceEventArgs()
@@ -220,12 +217,11 @@ namespace Kingdee.BOS.Workflow.ImageCenter.FPY
                 return;
             }
 
-            var outResult = true;
             // 构造对象并返回
             var argOut = new ImageBaseOutEventArgs<ImageOutServiceEventArgs>
             {
                 ErrorMsg = string.Empty,
-                Result = outResult ? "0" : "1",
+                Result = "0",
                 ServiceList = e.InList.Select(item =>
                 {
                     return new ImageOutServiceEventArgs()
@@ -277,13 +273,11 @@ namespace Kingdee.BOS.Workflow.ImageCenter.FPY
                 return;
             }
 
-            var outResult = true;
-
             // 构造对象并返回
             var argOut = new ImageBaseOutEventArgs<ImageOutServiceEventArgs>
             {
                 ErrorMsg = string.Empty,
-                Result = outResult ? "0" : "1",
+                Result = "0",
                 ServiceList = e.InList.Select(item =>
                 {
                     // Every item gets the same address from the single call, read from the "url"
@@ -317,10 +311,6 @@ namespace Kingdee.BOS.Workflow.ImageCenter.FPY
             string interfaceNumber = "getScanUrl";
             string interfaceName = ResManager.LoadKDString("获取扫描地址", "00215570030037200", SubSystemType.WORKFLOW);
 
-            var outArgs = new ASCImageGetScanUrlEventArgs();
-
-            e.OutLog.InterfaceNumber = interfaceNumber;
-            e.OutLog.InterfaceName = interfaceName;
             e.OutLog.InterfaceNumber = interfaceNumber;
             e.OutLog.InterfaceName = interfaceName;
 
@@ -336,13 +326,11 @@ namespace Kingdee.BOS.Workflow.ImageCenter.FPY
                 return;
             }
 
-            var outResult = true;
-
             // 构造对象并返回
             var argOut = new ImageBaseOutEventArgs<ImageOutServiceEventArgs>
             {
                 ErrorMsg = string.Empty,
-                Result = outResult ? "0" : "1",
+                Result = "0",
                 ServiceList = e.InList.Select(item =>
                 {
                     // Every item gets the same home address, read from the "url" key of the
