@@ -251,8 +251,10 @@ namespace ImageCenter.Tests
             TimeZoneInfo.ClearCachedData();
             try
             {
+                long before = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
                 long sent = long.Parse(new FPYApiHelper(server.BaseAddress).GetTimeStamp());
-                Assert.InRange(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - sent, 0, 60000);
+                // The stamp rounds half up, the clock here truncates: one millisecond over is right.
+                Assert.InRange(sent, before, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + 1);
             }
             finally
             {
